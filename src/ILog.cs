@@ -1,0 +1,10 @@
+namespace InstallVerification
+{
+    public interface ILog
+    {
+        void WriteLine();
+        void WriteLine(string str);
+        void WriteLine(string text, params object[] args);
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace InstallVerification.TestCase
+{
+    public class TestCaseSuite
+    {
+        public string TestName;
+        public string TestCategory;
+        public TestCaseBase[] TestCases;
+    }
+}
