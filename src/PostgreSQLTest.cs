@@ -91,12 +91,12 @@ namespace InstallVerification
             }
             catch (NpgsqlException ex)
             {
-                // NpgsqlException carries the failing SQL in ErrorSql, which is logged with the
-                // message; other exceptions, such as one caused by no open connection, log only
-                // the message.
+                // A PostgresException carries the failing statement in Statement.SQL, which is
+                // logged with the message; other exceptions, such as one caused by no open
+                // connection, log only the message.
                 Utils.WriteLine(ex.Message);
                 Utils.WriteLine("SQL ERROR");
-                Utils.WriteLine("Query : " + ex.ErrorSql);
+                Utils.WriteLine("Query : " + (ex as PostgresException)?.Statement?.SQL);
                 bRet = false;
             }
             catch (Exception ex)
