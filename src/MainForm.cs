@@ -1,8 +1,9 @@
 /*
  * Runs the checks on a BackgroundWorker and then shows their outcome. Shown starts the worker, and
  * DoWork reads the JSON path and version from args, runs Vertification, and stores ExitCode plus
- * the fail and info lists; RunWorkerCompleted then enables Next. The first Next click swaps the
- * log box for the result box and fills it from those lists, and a second click closes the form.
+ * the fail and info lists; RunWorkerCompleted then enables Next, and sets ExitCode to NoJson when
+ * the check list could not be read. The first Next click swaps the log box for the result box and
+ * fills it from those lists, and a second click closes the form.
  * The form also implements ILog, so everything written through Utils.WriteLine during the run
  * appears in textBoxLog.
  */
@@ -20,9 +21,10 @@ namespace InstallVerification
         private BackgroundWorker worker;
         private string[] args;
         /// <summary>
-        /// Set at the end of DoWork and read only after completion, by buttonNext_Click.
+        /// Set at the end of DoWork and read only after completion, by buttonNext_Click; failList
+        /// stays empty when the check list could not be read.
         /// </summary>
-        string[] failList;
+        string[] failList = new string[0];
         string[] infoList;
         /// <summary>
         /// bCancel marks a close started by the Cancel button, and bContinue marks a close started
@@ -32,8 +34,9 @@ namespace InstallVerification
         private bool bCancel = false;
         private bool bContinue = false;
         /// <summary>
-        /// Value the process exits with: DoWork sets it from the run result, it becomes Cancel if
-        /// the user confirms closing, and it stays 0 (Success) if never set.
+        /// Value the process exits with: DoWork sets it from the run result, RunWorkerCompleted sets
+        /// it to NoJson if the check list could not be read, and it becomes Cancel if the user
+        /// confirms closing.
         /// </summary>
         public int ExitCode { get; set; }
 
@@ -93,8 +96,7 @@ namespace InstallVerification
             }
 
             // Exceptions from reading the file or constructing Vertification fall outside the try
-            // below; BackgroundWorker hands them to RunWorkerCompleted as e.Error, and ExitCode
-            // keeps whatever value it already had.
+            // below; BackgroundWorker hands them to RunWorkerCompleted as e.Error.
             string jsonContents = File.ReadAllText(jsonFile);
             Vertification vertification = new Vertification(jsonContents,version);
 
@@ -143,11 +145,12 @@ namespace InstallVerification
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // e.Error is set only for exceptions escaping DoWork; it is logged, but ExitCode is
-            // not changed here.
+            // e.Error is set only for exceptions escaping DoWork, when the check list could not be
+            // read; it is logged and reported as NoJson.
             if (e.Error != null)
             {
                 Utils.WriteLine(e.Error.Message);
+                ExitCode = (int)StatusCheckExitCode.NoJson;
             }
 
             buttonNext.Enabled = true;

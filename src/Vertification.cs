@@ -85,7 +85,7 @@ namespace InstallVerification
 
             try
             {
-                properties = Utils.GetJavaProperties("conf\\config.properties");
+                properties = Utils.GetJavaProperties(Path.Combine("conf", "config.properties"));
             }
             catch (Exception e)
             {
@@ -156,6 +156,12 @@ namespace InstallVerification
                         Utils.WriteLine(" TC Native File Size Check : " + ts.TestName);
                         Utils.WriteLine("=================================================================");
                         TcNativeTest(ts.TestCases);
+                        break;
+                    case "SERVERXML":
+                        Utils.WriteLine("=================================================================");
+                        Utils.WriteLine(" Server.xml Check : " + ts.TestName);
+                        Utils.WriteLine("=================================================================");
+                        ServerXMLTest(ts.TestCases);
                         break;
                 }
                 Utils.WriteLine();
@@ -313,12 +319,12 @@ namespace InstallVerification
                             {
                                 if (s.Contains(".exe"))
                                 {
-                                    String temp = s.Remove(s.LastIndexOf(".exe"));
+                                    String temp = Path.GetFileName(s.Remove(s.LastIndexOf(".exe")));
                                     if (temp.IndexOf("tomcat") == 0)
                                     {
-                                        if (temp.Length > 7)
+                                        if (temp.Length > 6)
                                         {
-                                            String majorVersion = temp.Remove(6);
+                                            String majorVersion = temp.Substring(6);
                                             try
                                             {
                                                 tomcatMajorVersion = int.Parse(majorVersion);
@@ -361,12 +367,12 @@ namespace InstallVerification
                             {
                                 if (s.Contains(".exe"))
                                 {
-                                    String temp = s.Remove(s.LastIndexOf(".exe"));
+                                    String temp = Path.GetFileName(s.Remove(s.LastIndexOf(".exe")));
                                     if (temp.IndexOf("tomcat") == 0)
                                     {
-                                        if (temp.Length > 7)
+                                        if (temp.Length > 6)
                                         {
-                                            String majorVersion = temp.Remove(6);
+                                            String majorVersion = temp.Substring(6);
                                             try
                                             {
                                                 tomcatMajorVersion = int.Parse(majorVersion);
@@ -587,7 +593,7 @@ namespace InstallVerification
                 }
                 else if (test.ExpectedResult.Equals("$ConfigVersion"))
                 {
-                    string config = properties["wsrm.premiumVersion"];
+                    string config = properties.ContainsKey("wsrm.premiumVersion") ? properties["wsrm.premiumVersion"] : null;
                     if (config != null)
                     {
                         config = config.Substring(config.LastIndexOf('-') + 1);

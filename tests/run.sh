@@ -15,6 +15,7 @@ fi
 dotnet build -v q tests/InstallVerification.Tests.csproj
 
 export MONO_IOMAP=all
+export MONO_REGISTRY_PATH="$PWD/tests/bin/registry"
 runner="$(dotnet nuget locals global-packages -l | cut -d' ' -f2-)xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 set +e
 mono "$runner" tests/bin/Debug/net48/InstallVerification.Tests.dll | tee tests/bin/xunit.txt
