@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 using Xunit;
 
@@ -136,6 +139,33 @@ namespace InstallVerification.Tests
 
             run.Run(CheckRun.Suite("SERVERXML", testCase + connector.Replace("HTTP/1.1", "AJP/1.3") + "' }"));
             Assert.Single(run.Log, "[PASS] ServerXML Test");
+        }
+
+        [Fact]
+        public void ServiceStatusFollowsTheRunningProcesses()
+        {
+            using (Process sleep = Process.Start("sleep", "60"))
+            {
+                CheckRun run = new CheckRun("a = b\n").Run(CheckRun.Suite("SERVICESTATUS",
+                    "{ Name: 'running', ServiceName: 'sleep', ExpectedResult: 'Running', Mandatory: true }",
+                    "{ Name: 'stopped', ServiceName: 'no-such-service', ExpectedResult: 'Running', Mandatory: true }"));
+                sleep.Kill();
+
+                Assert.Contains("[PASS] Service Name = sleep, Expected Result = Running, Current Status = Running", run.Log);
+                Assert.StartsWith("[FAIL] Service Status Check : Service Name is no-such-service. Current status is Stopped. Expected status is Running", Assert.Single(run.Result.FailList));
+            }
+        }
+
+        [Fact]
+        public void EncValuesAreReadInClearBesidePlainValues()
+        {
+            string encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes("s3cret=\"x\""));
+            CheckRun run = new CheckRun("wsrm.username = admin\nwsrm.password = ENC(" + encoded + ")\n");
+
+            Dictionary<string, string> properties = Utils.GetJavaProperties(Path.Combine(run.Folder, "conf", "config.properties"));
+
+            Assert.Equal("admin", properties["wsrm.username"]);
+            Assert.Equal("s3cret=\"x\"", properties["wsrm.password"]);
         }
     }
 }
