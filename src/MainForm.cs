@@ -161,15 +161,21 @@ namespace InstallVerification
 
         /// <summary>
         /// ILog implementation used by Utils; each overload appends to textBoxLog and ends the
-        /// entry with CRLF.
+        /// entry with CRLF. Calls from the worker thread are passed to the form's thread, which
+        /// owns textBoxLog.
         /// </summary>
         public void WriteLine()
         {
-            textBoxLog.AppendText("\r\n");
+            WriteLine("");
         }
 
         public void WriteLine(string str)
         {
+            if (textBoxLog.InvokeRequired)
+            {
+                textBoxLog.Invoke(new Action<string>(WriteLine), str);
+                return;
+            }
             textBoxLog.AppendText(str + "\r\n");
         }
 
@@ -178,7 +184,7 @@ namespace InstallVerification
         /// </summary>
         public void WriteLine(string text, params object[] args)
         {
-            textBoxLog.AppendText(string.Format(text, args) + "\r\n");
+            WriteLine(string.Format(text, args));
         }
 
         private void MainForm_Shown(object sender, EventArgs e)
