@@ -16,6 +16,7 @@ namespace InstallVerification.Tests
     internal class CheckRun : ILog
     {
         public const string Key = @"HKEY_LOCAL_MACHINE\SOFTWARE\InstallVerificationTests";
+        public static readonly string RegKeyJson = "RegKey: '" + Key.Replace(@"\", @"\\") + "'";
 
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "iv-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Log = new List<string>();

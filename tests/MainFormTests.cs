@@ -97,18 +97,16 @@ namespace InstallVerification.Tests
 
         private static void AssertHardwareSection(Outcome outcome)
         {
-            Assert.Contains("[H/W Information]\nCPU : ", outcome.Text);
-            Assert.Matches(new Regex(@"CPU : \S.*\nRAM : [1-9][0-9]*MB\n"), outcome.Text);
+            Assert.Matches(new Regex(@"\[H/W Information\]\nCPU : \S.*\nRAM : [1-9][0-9]*MB\n"), outcome.Text);
         }
 
         [Fact]
         public void FailingRunShowsEachFailItemInTheFailView()
         {
-            string regKey = "RegKey: '" + CheckRun.Key.Replace(@"\", @"\\") + "'";
             CheckRun.SetRegistry(CheckRun.Key, "Version", "2.0.1");
             Outcome outcome = Show(new CheckRun("a = b\n"), CheckRun.Suite("REGISTRY",
-                "{ Name: 'missing', " + regKey + ", RegName: 'Missing', Mandatory: true, FailComment: 'Reinstall it.' }",
-                "{ Name: 'version', " + regKey + ", RegName: 'Version', ExpectedResult: '$ConfigVersion', Mandatory: true }"));
+                "{ Name: 'missing', " + CheckRun.RegKeyJson + ", RegName: 'Missing', Mandatory: true, FailComment: 'Reinstall it.' }",
+                "{ Name: 'version', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '$ConfigVersion', Mandatory: true }"));
 
             Assert.Null(outcome.Error);
             Assert.Equal(1, outcome.ExitCode);
@@ -127,7 +125,7 @@ namespace InstallVerification.Tests
         public void PassingRunShowsNoIssueAndTheInfoList()
         {
             CheckRun.SetRegistry(CheckRun.Key, "Version", "2.0.1");
-            Outcome outcome = Show(new CheckRun("a = b\n"), CheckRun.Suite("REGISTRY", "{ Name: 'Server Version', RegKey: '" + CheckRun.Key.Replace(@"\", @"\\") + "', RegName: 'Version', Mandatory: true }"));
+            Outcome outcome = Show(new CheckRun("a = b\n"), CheckRun.Suite("REGISTRY", "{ Name: 'Server Version', " + CheckRun.RegKeyJson + ", RegName: 'Version', Mandatory: true }"));
 
             Assert.Null(outcome.Error);
             Assert.Equal(0, outcome.ExitCode);

@@ -11,12 +11,10 @@ namespace InstallVerification.Tests
 {
     public class VertificationTests
     {
-        private const string RegKeyJson = @"RegKey: 'HKEY_LOCAL_MACHINE\\SOFTWARE\\InstallVerificationTests'";
-
         [Fact]
         public void UserNameIsListedAndMissingConfigStopsTheRun()
         {
-            CheckRun run = new CheckRun(null).Run(CheckRun.Suite("REGISTRY", "{ Name: 'r', " + RegKeyJson + ", RegName: 'None', Mandatory: true }"));
+            CheckRun run = new CheckRun(null).Run(CheckRun.Suite("REGISTRY", "{ Name: 'r', " + CheckRun.RegKeyJson + ", RegName: 'None', Mandatory: true }"));
 
             Assert.Contains("Windows User Name = " + Environment.UserName, run.Result.InfoList);
             Assert.StartsWith("[FAIL] Load config.properties : ", Assert.Single(run.Result.FailList));
@@ -28,7 +26,7 @@ namespace InstallVerification.Tests
         public void ConfigVersionComparesTheTrimmedFirstKeyAndFailsWithoutIt()
         {
             CheckRun.SetRegistry(CheckRun.Key, "Version", "2.0.1");
-            string json = CheckRun.Suite("registry", "{ Name: 'version', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '$ConfigVersion', Mandatory: true }");
+            string json = CheckRun.Suite("registry", "{ Name: 'version', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '$ConfigVersion', Mandatory: true }");
 
             CheckRun run = new CheckRun("# comment\n  wsrm.premiumVersion =  Server-2.0.1  \nwsrm.premiumVersion = Server-9.9\n").Run(json);
             Assert.Contains("version = 2.0.1", run.Result.InfoList);
@@ -45,13 +43,13 @@ namespace InstallVerification.Tests
         {
             CheckRun.SetRegistry(CheckRun.Key, "Version", "2.0.1");
             CheckRun run = new CheckRun("a = b\n").Run(CheckRun.Suite("REGISTRY",
-                "{ Name: 'any', " + RegKeyJson + ", RegName: 'Version', Mandatory: true }",
-                "{ Name: 'absent', " + RegKeyJson + ", RegName: 'Missing', Mandatory: true }",
-                "{ Name: 'listed', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '1.0|2.0.1', ExpectedResultSplitChar: '|', Mandatory: true }",
-                "{ Name: 'unlisted', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '1.0|3.0', ExpectedResultSplitChar: '|', Mandatory: true }",
-                "{ Name: 'exact', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '2.0.1', Mandatory: true }",
-                "{ Name: 'other', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '3.0', Mandatory: true }",
-                "{ Name: 'optional', " + RegKeyJson + ", RegName: 'Version', ExpectedResult: '4.0', Mandatory: false }"));
+                "{ Name: 'any', " + CheckRun.RegKeyJson + ", RegName: 'Version', Mandatory: true }",
+                "{ Name: 'absent', " + CheckRun.RegKeyJson + ", RegName: 'Missing', Mandatory: true }",
+                "{ Name: 'listed', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '1.0|2.0.1', ExpectedResultSplitChar: '|', Mandatory: true }",
+                "{ Name: 'unlisted', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '1.0|3.0', ExpectedResultSplitChar: '|', Mandatory: true }",
+                "{ Name: 'exact', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '2.0.1', Mandatory: true }",
+                "{ Name: 'other', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '3.0', Mandatory: true }",
+                "{ Name: 'optional', " + CheckRun.RegKeyJson + ", RegName: 'Version', ExpectedResult: '4.0', Mandatory: false }"));
 
             Assert.Equal(new[] { "any = 2.0.1", "listed = 2.0.1", "exact = 2.0.1" }, run.Result.InfoList.Skip(1));
             Assert.Equal(3, run.Result.FailList.Length);
@@ -117,8 +115,8 @@ namespace InstallVerification.Tests
             run.MakeFile("tomcat/bin/other.dll", 11);
 
             run.Run(CheckRun.Suite("TCNATIVE",
-                "{ Name: 'same', " + RegKeyJson + @", RegName: 'InstallPath', FilePathBin: '\\bin\\same.dll', FilePathTomcat: '\\tomcat\\bin\\same.dll', Mandatory: true }",
-                "{ Name: 'other', " + RegKeyJson + @", RegName: 'InstallPath', FilePathBin: '\\bin\\other.dll', FilePathTomcat: '\\tomcat\\bin\\other.dll', Mandatory: true }"));
+                "{ Name: 'same', " + CheckRun.RegKeyJson + @", RegName: 'InstallPath', FilePathBin: '\\bin\\same.dll', FilePathTomcat: '\\tomcat\\bin\\same.dll', Mandatory: true }",
+                "{ Name: 'other', " + CheckRun.RegKeyJson + @", RegName: 'InstallPath', FilePathBin: '\\bin\\other.dll', FilePathTomcat: '\\tomcat\\bin\\other.dll', Mandatory: true }"));
 
             Assert.Contains("[PASS] TC Native Test", run.Log);
             Assert.StartsWith("[FAIL] TC Native Test Test : File size equal check", Assert.Single(run.Result.FailList));
@@ -132,7 +130,7 @@ namespace InstallVerification.Tests
             CheckRun.SetRegistry(CheckRun.Key, "InstallPath", run.Folder);
             File.WriteAllText(run.MakeFile("tomcat/conf/server.xml", 0), "<Server><Service name=\"Catalina\">" + connector +
                 "<Engine><Host name=\"localhost\"><Context path=\"/editor\" docBase=\"MagicInfoLayoutEditor\" /></Host></Engine></Service></Server>");
-            string testCase = "{ Name: 'xml', " + RegKeyJson + @", RegName: 'InstallPath', ServerXMLFilePath: '\\tomcat\\conf\\server.xml', ConnectorContent: '";
+            string testCase = "{ Name: 'xml', " + CheckRun.RegKeyJson + @", RegName: 'InstallPath', ServerXMLFilePath: '\\tomcat\\conf\\server.xml', ConnectorContent: '";
 
             run.Run(CheckRun.Suite("SERVERXML", testCase + connector + "' }"));
             Assert.Contains("[PASS] ServerXML Test", run.Log);
