@@ -91,7 +91,8 @@ namespace InstallVerification
         {
             // The tick suffix gives a sibling name that is unlikely to exist already; the
             // directory is renamed away and back, and an exception from either move counts as
-            // locked.
+            // locked. If only the move back failed, it is tried again for up to ten seconds, so
+            // the directory is not left under the temporary name.
             string newPath = path + "_" + DateTime.Now.Ticks;
             DirectoryInfo dirInfo = new DirectoryInfo(path);
 
@@ -104,6 +105,17 @@ namespace InstallVerification
             catch(Exception e)
             {
                 Utils.WriteLine(e.Message);
+                for (int i = 0; i < 100 && Directory.Exists(newPath); i++)
+                {
+                    Thread.Sleep(100);
+                    try
+                    {
+                        Directory.Move(newPath, path);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 return true;
             }
 

@@ -41,7 +41,8 @@ namespace InstallVerification
 
         /// <summary>
         /// Returns the first column of the first row from SHOW server_version, or an empty string
-        /// when no row comes back; errors propagate to the caller.
+        /// when no row comes back; errors propagate to the caller. The command and its reader are
+        /// disposed, so the connection is free for the next command.
         /// </summary>
         public string GetPostgresVersion()
         {
@@ -49,11 +50,13 @@ namespace InstallVerification
             command.Connection = conn;
             command.CommandText = "SHOW server_version";
 
-            NpgsqlDataReader dr = command.ExecuteReader();
-
-            if (dr.Read())
+            using (command)
+            using (NpgsqlDataReader dr = command.ExecuteReader())
             {
-                return dr[0].ToString();
+                if (dr.Read())
+                {
+                    return dr[0].ToString();
+                }
             }
 
             return "";

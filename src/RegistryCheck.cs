@@ -60,8 +60,12 @@ namespace InstallVerification
                         {
                             // A missing value makes GetValue return null, so ToString throws; the
                             // catch logs it and the method returns an empty string, the same
-                            // result as a missing key or hive.
-                            return baseKey.GetValue(name).ToString();
+                            // result as a missing key or hive. The opened subkey is closed either
+                            // way.
+                            using (baseKey)
+                            {
+                                return baseKey.GetValue(name).ToString();
+                            }
                         }
                     }
                 }

@@ -121,8 +121,10 @@ namespace InstallVerification
         /// </summary>
         public static ServiceControllerStatus GetWindowsServiceStatus(string serviceName)
         {
-            ServiceController sc = new ServiceController(serviceName);
-            return sc.Status;
+            using (ServiceController sc = new ServiceController(serviceName))
+            {
+                return sc.Status;
+            }
         }
 
         /// <summary>
@@ -147,7 +149,8 @@ namespace InstallVerification
                 if (configDBURLTokens1[1].Equals("postgresql"))
                 {
                     // In the same example, '/' separates "dbhost:5432" from the database "mi", and
-                    // ':' then separates the host dbhost from the port 5432.
+                    // ':' then separates the host dbhost from the port 5432, PostgreSQL's default port
+                    // when the URL names none.
                     string[] configDBURLTokens2 = configDBURLTokens[1].Split(new char[] { '/' });
 
                     databaseName = configDBURLTokens2[1];
@@ -155,7 +158,7 @@ namespace InstallVerification
                     string[] configDBURLTokens3 = configDBURLTokens2[0].Split(new char[] { ':' });
 
                     host = configDBURLTokens3[0];
-                    port = configDBURLTokens3[1];
+                    port = configDBURLTokens3.Length > 1 ? configDBURLTokens3[1] : "5432";
 
                     connectionString = string.Format("Server={0};Port={1};Username={2};Password={3};Database={4}",
                                                         host, port, id, password, databaseName);
@@ -209,7 +212,8 @@ namespace InstallVerification
                     else {
                         string[] configDBURLTokens2 = configDBURLTokens[1].Split(new char[] { ';' });
 
-                        databaseName = configDBURLTokens2[1].Substring(configDBURLTokens2[1].IndexOf("databaseName=") + "databaseName=".Length);
+                        string databaseToken = Array.Find(configDBURLTokens2, t => t.Contains("databaseName="));
+                        databaseName = databaseToken.Substring(databaseToken.IndexOf("databaseName=") + "databaseName=".Length);
 
                         host = configDBURLTokens2[0].Replace(':', ',');
 

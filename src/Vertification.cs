@@ -125,7 +125,7 @@ namespace InstallVerification
                         Utils.WriteLine("=================================================================");
                         Utils.WriteLine(" Database Check");
                         Utils.WriteLine("=================================================================");
-                        DatabaseTest(properties["wsrm.premiumVersion"], targetVersion, properties["wsrm.url"], properties["wsrm.username"], properties["wsrm.password"]);
+                        DatabaseTest(properties.ContainsKey("wsrm.premiumVersion") ? properties["wsrm.premiumVersion"] : null, targetVersion, properties["wsrm.url"], properties["wsrm.username"], properties["wsrm.password"]);
                         break;
                     case "REGISTRY":
                         Utils.WriteLine("=================================================================");
@@ -209,11 +209,11 @@ namespace InstallVerification
 
         private void ServerXMLTest(TestCaseBase[] testCases)
         {
-            bool portResult = false;
-            bool contextResult = false;
-
             foreach (TestCaseBase tc in testCases)
             {
+                bool portResult = false;
+                bool contextResult = false;
+
                 try
                 {
                     TestCaseServerXML test = (tc as TestCaseServerXML);
@@ -267,11 +267,17 @@ namespace InstallVerification
                         }
                     }
 
-                    if (portResult)
+                    if (portResult && contextResult)
                     {
-                        if (contextResult)
+                        Utils.WriteLine("[PASS] ServerXML Test");
+                    }
+                    else
+                    {
+                        Utils.WriteLine("[FAIL] ServerXML Test");
+                        if (test.Mandatory)
                         {
-                            Utils.WriteLine("[PASS] ServerXML Test");
+                            failList.Add(new FailItem("ServerXML Test", "Connector or Context check failed : " + serverXMLPath, test.FailComment));
+                            totalResult = false;
                         }
                     }
                 }
@@ -279,6 +285,11 @@ namespace InstallVerification
                 {
                     Utils.WriteLine(e.Message);
                     Utils.WriteLine("[FAIL] Can't get Server.xml from tomcat\\conf");
+                    if (tc.Mandatory)
+                    {
+                        failList.Add(new FailItem("ServerXML Test", "Can't get Server.xml.", "Check your server.xml " + Directory.GetCurrentDirectory() + "\\tomcat\\conf"));
+                        totalResult = false;
+                    }
                 }
             }
         }
@@ -549,7 +560,12 @@ namespace InstallVerification
                                 infoList.Add(new InfoItem("Database ", "PostgreSQL " + databaseVersion));
                             }
                         }
-                        catch (Exception) { }
+                        catch (Exception)
+                        {
+                            Utils.WriteLine("[FAIL] PostgreSQL Version Check Failed. Current Version is " + databaseVersion);
+                            failList.Add(new FailItem("PostgreSQL Version Check", "PostgreSQL Version Check Failed. Current Version is " + databaseVersion, "Check your PostgreSQL."));
+                            totalResult = false;
+                        }
                     }
                 }
                 else if (database is MSSQLTest)
@@ -637,7 +653,7 @@ namespace InstallVerification
                     else
                     {
                         // ExpectedResult를 체크하는 부분
-                        if (!String.IsNullOrEmpty(test.ExpectedResultSplitChar))
+                        if (!String.IsNullOrEmpty(test.ExpectedResultSplitChar) && test.ExpectedResult.Contains(test.ExpectedResultSplitChar))
                         {
                             if (test.ExpectedResult.Contains(test.ExpectedResultSplitChar))
                             {

@@ -6,8 +6,10 @@ namespace InstallVerification
 {
     public class XMLCheck
     {
-        public static void Temp()
+        public static bool Temp()
         {
+            bool found = false;
+
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -20,14 +22,17 @@ namespace InstallVerification
                     {
                         if (childNode.Name.Equals("Listener"))
                         {
-                            childNode.Attributes["className"].Value.Equals("org.apache.catalina.core.JasperListener");
+                            found |= childNode.Attributes["className"].Value.Equals("org.apache.catalina.core.JasperListener");
                         }
                     }
                 }
             }
             catch (Exception)
             {
+                return false;
             }
+
+            return found;
         }
     }
 

@@ -13,13 +13,17 @@ namespace System.ServiceProcess
         Running = 4
     }
 
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private string name;
 
         public ServiceController(string name)
         {
             this.name = name;
+        }
+
+        public void Dispose()
+        {
         }
 
         public ServiceControllerStatus Status

@@ -38,6 +38,21 @@ namespace InstallVerification.Tests
         }
 
         [Fact]
+        public void DatabaseCheckRunsWithoutPremiumVersionAndLeavesTheConnectionUsable()
+        {
+            CheckRun.SetRegistry(CompleteKey, "bComplete", "1");
+            CheckRun run = new CheckRun("wsrm.url = jdbc:postgresql://127.0.0.1:54329/installverification\nwsrm.username = installverification\nwsrm.password = installverification\n").Run(Suite);
+            Assert.Contains("[PASS] DB Connect Test", run.Log);
+            Assert.Empty(run.Result.FailList);
+
+            PostgreSQLTest database = (PostgreSQLTest)Utils.GetDatabaseTest("jdbc:postgresql://127.0.0.1:54329/installverification", "installverification", "installverification");
+            Assert.True(database.Connect());
+            Assert.StartsWith("1", database.GetPostgresVersion());
+            Assert.True(database.ExcuteQuery("SELECT 1"));
+            database.Close();
+        }
+
+        [Fact]
         public void SqlServerConnectsWithBothUrlForms()
         {
             CheckRun.SetRegistry(CompleteKey, "bComplete", "1");

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 
 using Xunit;
 
@@ -134,9 +135,36 @@ namespace InstallVerification.Tests
 
             run.Run(CheckRun.Suite("SERVERXML", testCase + connector + "' }"));
             Assert.Contains("[PASS] ServerXML Test", run.Log);
+            Assert.Empty(run.Result.FailList);
 
-            run.Run(CheckRun.Suite("SERVERXML", testCase + connector.Replace("HTTP/1.1", "AJP/1.3") + "' }"));
-            Assert.Single(run.Log, "[PASS] ServerXML Test");
+            run.Run(CheckRun.Suite("SERVERXML", testCase + connector + "' }", testCase + connector.Replace("HTTP/1.1", "AJP/1.3") + "', Mandatory: true }",
+                testCase.Replace("server.xml", "missing.xml") + connector + "', Mandatory: true }"));
+            Assert.Equal(2, run.Log.Count(l => l == "[PASS] ServerXML Test"));
+            Assert.Equal(2, run.Result.FailList.Length);
+            Assert.StartsWith("[FAIL] ServerXML Test : ", run.Result.FailList[0]);
+            Assert.StartsWith("[FAIL] ServerXML Test : ", run.Result.FailList[1]);
+            Assert.False(run.Result.TotalResult);
+        }
+
+        [Fact]
+        public void DirectoryIsRenamedBackWhenItsFirstReturnFails()
+        {
+            string data = Path.Combine(new CheckRun("a = b\n").Folder, "data");
+            Directory.CreateDirectory(data);
+            Thread blocker = new Thread(() =>
+            {
+                if (SpinWait.SpinUntil(() => !Directory.Exists(data), 5000))
+                {
+                    File.WriteAllText(data, "");
+                    Thread.Sleep(300);
+                    File.Delete(data);
+                }
+            });
+            blocker.Start();
+
+            Assert.True(FileCheck.IsDirectoryLocked(data));
+            blocker.Join();
+            Assert.True(Directory.Exists(data));
         }
 
         [Fact]
