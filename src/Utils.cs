@@ -149,8 +149,8 @@ namespace InstallVerification
                 if (configDBURLTokens1[1].Equals("postgresql"))
                 {
                     // In the same example, '/' separates "dbhost:5432" from the database "mi", and
-                    // ':' then separates the host dbhost from the port 5432, PostgreSQL's default port
-                    // when the URL names none.
+                    // ':' then separates the host dbhost from the port 5432, which is also the
+                    // port taken when the URL names none.
                     string[] configDBURLTokens2 = configDBURLTokens[1].Split(new char[] { '/' });
 
                     databaseName = configDBURLTokens2[1];
