@@ -108,8 +108,6 @@ namespace InstallVerification
 
             p.WaitForExit();
 
-            int exitCode = p.ExitCode;
-
             p.Close();
 
             return ret.Trim();
@@ -148,9 +146,9 @@ namespace InstallVerification
 
                 if (configDBURLTokens1[1].Equals("postgresql"))
                 {
-                    // In the same example, '/' separates "dbhost:5432" from the database "mi", and
-                    // ':' then separates the host dbhost from the port 5432, which is also the
-                    // port taken when the URL names none.
+                    // In jdbc:postgresql://dbhost:5432/mi, '/' separates "dbhost:5432" from the
+                    // database "mi", and ':' then separates the host dbhost from the port 5432,
+                    // which is also the port taken when the URL names none.
                     string[] configDBURLTokens2 = configDBURLTokens[1].Split(new char[] { '/' });
 
                     databaseName = configDBURLTokens2[1];
@@ -174,8 +172,6 @@ namespace InstallVerification
                     {
                         string[] configDBURLTokens2 = configDBURLTokens[1].Split(new char[] { ';' });
 
-                        string serverName = "";
-
                         for (int i=0; i < configDBURLTokens2.Length; i++)
                         {
                             if(configDBURLTokens2[i].Contains("serverName="))
@@ -191,10 +187,9 @@ namespace InstallVerification
                                 }
                             }else if(configDBURLTokens2[i].Contains("port="))
                             {
-                                // The local named serverName receives the text after port=, and
-                                // below it is joined to host with a comma, giving the host,port
-                                // form SqlConnection expects.
-                                serverName = configDBURLTokens2[i].Substring(configDBURLTokens2[i].IndexOf("port=") + "port=".Length);
+                                // The text after port= is joined to host with a comma below,
+                                // giving the host,port form SqlConnection expects.
+                                port = configDBURLTokens2[i].Substring(configDBURLTokens2[i].IndexOf("port=") + "port=".Length);
                             }
                             else if(configDBURLTokens2[i].Contains("databaseName="))
                             {
@@ -202,7 +197,7 @@ namespace InstallVerification
                             }
                         }                        
 
-                        host = host + "," + serverName;
+                        host = host + "," + port;
 
                         connectionString = string.Format("server = {0};uid = {1}; pwd = {2};database = {3}",
                                                         host, id, password, databaseName);
@@ -230,7 +225,7 @@ namespace InstallVerification
 
                 db.SetConnectionString(connectionString);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any exception, for example an index past the end of a split, yields null rather
                 // than propagating, just as an unknown scheme does.
