@@ -224,7 +224,6 @@ namespace InstallVerification
                 // Win32_Processor supplies the CPU name and Win32_PhysicalMemory supplies the
                 // module sizes; the using blocks dispose the searchers.
                 using (ManagementObjectSearcher mos = new ManagementObjectSearcher("select * from Win32_Processor"))
-                using (ManagementObjectSearcher mos1 = new ManagementObjectSearcher("select * from Win32_ComputerSystem"))
                 using (ManagementObjectSearcher mos2 = new ManagementObjectSearcher("select * from Win32_PhysicalMemory"))
                 {
                     foreach (ManagementObject mo in mos.Get())
@@ -236,12 +235,12 @@ namespace InstallVerification
 
                     ulong Total_Physical_Memory = 0;
 
-                    foreach (ManagementObject WniPART in mos2.Get())
+                    foreach (ManagementObject module in mos2.Get())
                     {
                         // Capacity is given in bytes per module; for example, two 8 GiB modules
                         // sum to 17179869184, which the integer division below turns into 16384
                         // MB.
-                        Total_Physical_Memory += Convert.ToUInt64(WniPART.Properties["Capacity"].Value);
+                        Total_Physical_Memory += Convert.ToUInt64(module.Properties["Capacity"].Value);
                     }
 
                     string memory = (Total_Physical_Memory / 1024 / 1024).ToString();
@@ -297,9 +296,9 @@ namespace InstallVerification
 
             label1.Visible = true;
 
-            // 0 is StatusCheckExitCode.Success; every other code, including an exception or a
-            // missing argument, gets the fail view.
-            if (ExitCode == 0)
+            // Every code but Success, including an exception or a missing argument, gets the fail
+            // view.
+            if (ExitCode == (int)StatusCheckExitCode.Success)
             {
                 buttonNext.Text = "Continue";
                 // Cancel is re-enabled only on pass, so the user can still stop before continuing.
